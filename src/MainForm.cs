@@ -10,11 +10,9 @@ using System.Windows.Forms;
 /// in it. In demo mode it scans a sample folder of its own on first showing.</summary>
 class MainForm : Form {
     readonly bool demo;
-    internal readonly ToolStrip toolStrip = new ToolStrip();
+    readonly ToolStrip toolStrip = new ToolStrip();
     internal readonly ListView list = new ListView();
     internal readonly Label summary = new Label();
-    /// <summary>The scan last started; complete when none is running.</summary>
-    internal Task scanning = Task.FromResult(0);
 
     public MainForm(bool demo) {
         this.demo = demo;
@@ -22,9 +20,9 @@ class MainForm : Form {
         Size = new Size(900, 600);
 
         ToolStripButton choose = new ToolStripButton("Choose folder...");
-        choose.Click += delegate {
+        choose.Click += async delegate {
             using (FolderBrowserDialog dlg = new FolderBrowserDialog()) {
-                if (dlg.ShowDialog(this) == DialogResult.OK) scanning = Scan(dlg.SelectedPath);
+                if (dlg.ShowDialog(this) == DialogResult.OK) await Scan(dlg.SelectedPath);
             }
         };
         toolStrip.Items.Add(choose);
@@ -52,9 +50,9 @@ class MainForm : Form {
         if (Environment.OSVersion.Platform == PlatformID.Win32NT) { Shell.Darkify(toolStrip); Shell.Darkify(list); }
     }
 
-    protected override void OnShown(EventArgs e) {
+    protected override async void OnShown(EventArgs e) {
         base.OnShown(e);
-        if (demo) scanning = Scan(WriteDemoFolder());
+        if (demo) await Scan(WriteDemoFolder());
     }
 
     /// <summary>Scans off the UI thread, then lists the sets found, one row per file.</summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -17,11 +18,16 @@ public class MainFormTests {
         }
     }
 
-    static MainForm Scanned(string folder) {
+    /// <summary>A window on this thread, whose awaits come back to it as under Application.Run.</summary>
+    static MainForm NewForm(bool demo) {
         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        MainForm form = new MainForm(false);
-        form.scanning = form.Scan(folder);
-        PumpUntil(() => form.scanning.IsCompleted);
+        return new MainForm(demo);
+    }
+
+    static MainForm Scanned(string folder) {
+        MainForm form = NewForm(false);
+        Task scan = form.Scan(folder);
+        PumpUntil(() => scan.IsCompleted);
         return form;
     }
 
@@ -64,8 +70,7 @@ public class MainFormTests {
 
     [Fact]
     public void DemoListsTheSampleSets() {
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        using (MainForm form = new MainForm(true)) {
+        using (MainForm form = NewForm(true)) {
             form.Show();
             PumpUntil(() => form.list.Items.Count > 0);
             Assert.Equal(new[] { "1", "2" }, SetOfEachFile(form).Values.Distinct().OrderBy(s => s));
