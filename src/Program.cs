@@ -1,6 +1,4 @@
 using System;
-using System.Drawing.Drawing2D;
-using System.Security.Cryptography;
 using System.Windows.Forms;
 
 /// <summary>Entry point. Handles -selftest (for automated verification; not shown to
