@@ -27,8 +27,8 @@ static class SelfTest {
             File.WriteAllBytes(Path.Combine(test, "uniq.bin"), unique);
 
             int sets = 0, filesInSets = 0;
-            foreach (List<FileInfo> g2 in Scanner.FindDuplicates(test)) {
-                sets++; filesInSets += g2.Count;
+            foreach (List<FileInfo> duplicates in Scanner.FindDuplicates(test)) {
+                sets++; filesInSets += duplicates.Count;
             }
             // Passes only on exactly three identical copies; uniq.bin must fall out at the size
             // phase, since 1536 bytes matches no other file.
